@@ -61,7 +61,7 @@ namespace ExportToWord {
                 var imgflRootname = Guid.NewGuid().ToString();
                 var imgflType = imgPieces[0].Split(new[] {';'})[0].Split(new[] {':'})[1];
                 sbMhtml.Append("\r\n------=_NextPart_ZROIIZO.ZCZYUACXV.ZARTUI\r\n" +
-                               "Content-Type: " + imgflType + "\r\n" +
+                               "Content-Type: " + imgflType + ";\r\n" +
                                "\tcharset=\"utf-8\"\r\n" +
                                "Content-Transfer-Encoding: base64\r\n" +
                                "Content-Location: file://null/ZenbeRel_" + imgflRootname + "\r\n" +
