@@ -25,14 +25,6 @@ namespace ExportToWord {
                 myXslTrans.Load(XmlReader.Create(new StringReader(xslString)));
                 myXslTrans.Transform(xml.CreateReader(), writer);
             }
-            try {
-                // Deleting first turns a locked, open file into a user message rather than an
-                // exception from the later write.
-                if (File.Exists(wordDocPath)) File.Delete(wordDocPath);
-            } catch (Exception) {
-                MessageBox.Show("Word file could not be created. Please ensure the document you are overwriting is not currently open and try again.");
-                return;
-            }
             if (outputXml.Element("html") == null) {
                 MessageBox.Show("XML Generation Failed.");
                 return;
@@ -99,6 +91,14 @@ namespace ExportToWord {
             // The closing delimiter is the boundary with a trailing "--"; it must match the
             // boundary declared in the header exactly.
             sbMhtml.Append("\n\n------=_NextPart_ZROIIZO.ZCZYUACXV.ZARTUI--");
+            try {
+                // Deleting first turns a locked, open file into a user message rather than an
+                // exception from the later write.
+                if (File.Exists(wordDocPath)) File.Delete(wordDocPath);
+            } catch (Exception) {
+                MessageBox.Show("Word file could not be created. Please ensure the document you are overwriting is not currently open and try again.");
+                return;
+            }
             File.WriteAllText(wordDocPath, sbMhtml.ToString(), Encoding.UTF8);
         }
     }
