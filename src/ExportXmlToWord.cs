@@ -80,11 +80,11 @@ namespace ExportToWord {
 
             // A UTF-8 byte order mark is placed before the HTML bytes inside the base64 part,
             // since the MIME header alone does not carry one inside the encoded payload.
-            var s = new byte[] {0xEF, 0xBB, 0xBF};
+            var utf8Bom = new byte[] {0xEF, 0xBB, 0xBF};
             var buff = Encoding.UTF8.GetBytes(strHtml);
-            var utf8buff = new byte[s.Length + buff.Length];
-            System.Buffer.BlockCopy(s, 0, utf8buff, 0, s.Length);
-            System.Buffer.BlockCopy(buff, 0, utf8buff, s.Length, buff.Length);
+            var utf8buff = new byte[utf8Bom.Length + buff.Length];
+            System.Buffer.BlockCopy(utf8Bom, 0, utf8buff, 0, utf8Bom.Length);
+            System.Buffer.BlockCopy(buff, 0, utf8buff, utf8Bom.Length, buff.Length);
             string base64Html = Convert.ToBase64String(utf8buff);
             sbMhtml.Append(base64Html);
 
