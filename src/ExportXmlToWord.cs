@@ -83,8 +83,8 @@ namespace ExportToWord {
             var utf8Bom = new byte[] {0xEF, 0xBB, 0xBF};
             var buff = Encoding.UTF8.GetBytes(strHtml);
             var utf8buff = new byte[utf8Bom.Length + buff.Length];
-            System.Buffer.BlockCopy(utf8Bom, 0, utf8buff, 0, utf8Bom.Length);
-            System.Buffer.BlockCopy(buff, 0, utf8buff, utf8Bom.Length, buff.Length);
+            Buffer.BlockCopy(utf8Bom, 0, utf8buff, 0, utf8Bom.Length);
+            Buffer.BlockCopy(buff, 0, utf8buff, utf8Bom.Length, buff.Length);
             string base64Html = Convert.ToBase64String(utf8buff);
             sbMhtml.Append(base64Html);
 
